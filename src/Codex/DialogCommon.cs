@@ -35,10 +35,10 @@ namespace Codex
 		private void SetDialogWindowSmallNew()
 		{
 			RectTransform rect = base.GetComponent<RectTransform>();
-			// Stores DIALOG_SMALL rather than DIALOG_SMALL_NEW, so calling SetDialogWindowSize a
-			// second time applies the 680 by 326 size.
+			// Stores DIALOG_SMALL_NEW like the other sizes store their own, so applying the size
+			// again keeps 688 by 324.
 			rect.sizeDelta = new Vector2( 688.0f, 324.0f );
-			windowSize = DialogWindowSize.DIALOG_SMALL;
+			windowSize = DialogWindowSize.DIALOG_SMALL_NEW;
 		}
 		
 		private void SetDialogWindowH548()

@@ -49,7 +49,7 @@ namespace Codex
 			}
 
 			// Every SetData call adds another click subscription to the button.
-			selfButton.OnClickAsObservable().SelectMany( _ => ObservableDialog.Create(Dialogcommon.ENUM_ID.PIECE_INFO) )
+			selfButton.OnClickAsObservable().SelectMany( _ => ObservableDialog.Create(CONSTPARAM.Dialogcommon.ENUM_ID.PIECE_INFO) )
 				.ForEachAsync( db => { SingletonBase<ScreenManager>.Instance.CloseDialog(); } )
 				.Subscribe()
 				.AddTo( this );

@@ -274,12 +274,12 @@ namespace Codex
 			skillPointWaku.gameObject.SetActive(skillPoint > 0 ? true : false);
 
 			buttonEnable = false;
-			var buttonColor = new Color32(255, 255, 255, 255);
-			// The skill point button only works from rank 2 upward.
+			var buttonColor = new Color32(76, 76, 76, 255);
+			// The skill point button only works from rank 2 upward; below that it is greyed out.
 			if (2 <= playerRank)
 			{
 				buttonEnable = true;
-				buttonColor = new Color32(76, 76, 76, 255);
+				buttonColor = new Color32(255, 255, 255, 255);
 			}
 
 			skillPointButton.interactable = buttonEnable;
