@@ -12,7 +12,9 @@ public class ConnectionErrorDialogTests
 	// code null: the dialog comes from StageStart(9, ...), which the server answers with rc_maintenance.
 	ConnectionErrorDialog Open(string code, params string[] buttons)
 	{
+		var jp = ApplicationManager.IsJpApp;
 		TestHost.Start();
+		ApplicationManager.IsJpApp = jp;
 		if (code == null)
 			ObservableJRpc.StageStart(9, 200001).Subscribe();
 		else
@@ -90,7 +92,6 @@ public class ConnectionErrorDialogTests
 		Press(d, "StoreButton");
 		Assert.Equal("itms-apps://codex", Application.lastOpenedUrl);
 
-		ApplicationManager.IsJpApp = true;
 		d = Open(null);
 		Assert.Equal("ただいまメンテナンス中です。rc_maintenance", Part(d, "Message").GetComponent<Text>().text);
 		Press(d, "TitleButton");
@@ -98,7 +99,6 @@ public class ConnectionErrorDialogTests
 
 		ApplicationManager.IsJpApp = false;
 		d = Open("rc_maintenance", "home");
-		ApplicationManager.IsJpApp = true;
 		Assert.Equal("Under maintenance.", Part(d, "Message").GetComponent<Text>().text);
 		Press(d, "HomeButton");
 		Assert.Equal("Home", SingletonBase<ScreenManager>.Instance.CurrentScreen.name);

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using DATAPOOL = Datapool.DATAPOOL;
 
-public class ShopTests : System.IDisposable
+public class ShopTests
 {
 	readonly GameObject invoker;
 
@@ -16,20 +16,6 @@ public class ShopTests : System.IDisposable
 		TestHost.Start();
 		invoker = new GameObject("invoker");
 		DATAPOOL.ROOT.userdata.ap.nowtime = 1715000000; // 2024-05-06, server time
-	}
-
-	// The boot again: userdata and people_get as the game server holds them.
-	public void Dispose()
-	{
-		Reboot();
-	}
-
-	internal static void Reboot()
-	{
-		ApplicationManager.IsJpApp = true;
-		var boot = ApplicationManager.Boot();
-		while (boot.MoveNext())
-			EngineHost.Step();
 	}
 
 	internal static Transform Top()

@@ -9,16 +9,11 @@ using DATAPOOL = Datapool.DATAPOOL;
 using Effect = Codex.CountUp.STATUS_UPDATE_EFFECT;
 using static ShopTests;
 
-public class StatusBarTests : System.IDisposable
+public class StatusBarTests
 {
 	public StatusBarTests()
 	{
 		TestHost.Start();
-	}
-
-	public void Dispose()
-	{
-		Reboot();
 	}
 
 	static readonly Color Green = new Color32(109, 239, 130, 255), Grey = new Color32(76, 76, 76, 255);

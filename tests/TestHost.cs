@@ -4,8 +4,8 @@ using Codex;
 using UnityEngine;
 
 /// <summary>
-/// The host's part for the tests: one game-server stand-in for the run, the game booted from it
-/// once, and a fresh engine (no objects, time 0) for each test.
+/// The host's part for the tests: for each test a fresh game-server stand-in (the player's state as
+/// in its data files), a fresh engine (no objects, time 0) and the game booted from that server.
 /// </summary>
 public static class TestHost
 {
@@ -13,22 +13,19 @@ public static class TestHost
 
 	public static void Start()
 	{
-		if (server == null)
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			server = GameServerStub.GameServer.Start(port);
-			DatapoolApi.GAME_SERVER_URL = server.Url;
-		}
+		if (server != null)
+			server.Stop();
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		server = GameServerStub.GameServer.Start(port);
+		DatapoolApi.GAME_SERVER_URL = server.Url;
 		EngineHost.Reset();
-		if (!ApplicationManager.IsBooted)
-		{
-			ApplicationManager.Instance.StartCoroutine(ApplicationManager.Boot());
-			for (int i = 0; i < 3000 && !ApplicationManager.IsBooted; i++)
-				EngineHost.Step();
-		}
+		ApplicationManager.IsJpApp = true;
+		var boot = ApplicationManager.Boot();
+		while (boot.MoveNext())
+			EngineHost.Step();
 	}
 
 	/// <summary>Steps the frame loop until the condition holds or the game time runs out.</summary>
