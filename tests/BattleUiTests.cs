@@ -76,6 +76,13 @@ public class BattleUiTests
 		Assert.Empty(layer.GetComponentsInChildren<DestroyComponent>());
 		Assert.Equal("icon11", Part<Transform>(boss, "Icons").GetChild(0).name);
 		Assert.Equal(1, boss.BuffController().Count);
+		boss.FadeIn();
+		boss.DelayShotAnimation();
+		var pulse = Part<Transform>(boss, "Remain/Turn");
+		EngineHost.Step(0.2f);
+		Assert.True(boss.canvasGroup.alpha == 1 && layer.GetChild(layer.childCount - 1).name == "Quest" && pulse.localScale.x == 1.2f);
+		EngineHost.Step(0.5f);
+		Assert.Equal(1f, pulse.localScale.x);
 	}
 
 	[Fact]
@@ -256,5 +263,72 @@ public class BattleUiTests
 		wisp.Find("Off").gameObject.SetActive(false);
 		ScriptableObject.CreateInstance<WispDeadStateMachineBehaviour>().OnStateEnter(wisp.GetComponent<Animator>(), new AnimatorStateInfo(), 0);
 		Assert.Equal(new[] { false, true }, new[] { Part<ParticleSystem>(wisp, "On").isPlaying, Part<ParticleSystem>(wisp, "Off").isPlaying });
+	}
+	[Fact]
+	public void TargetMarksTurnFrameTimelineEventsAndResumeReachThePanels()
+	{
+		var layer = Party();
+		var p = layer.PlayerControllers;
+		var player = BattlePlayer.Instance;
+		System.Func<string, string> all = path => string.Join(",", p.Select(c => c.transform.Find(path)).Select(t =>
+			!t.gameObject.activeSelf ? "-" : t.GetComponent<Image>() != null ? Sprite(t) : t.GetComponent<Text>() != null ? t.GetComponent<Text>().text : "+").ToArray());
+		var frame = Part<Image>(layer, "F");
+		frame.enabled = false;
+		layer.UpPlayerAnimation(1);
+		EngineHost.Step(0.05f);
+		Assert.True(frame.enabled && frame.GetComponent<RectTransform>().anchoredPosition == new Vector2(50, 40));
+		player.EnterButton(10);
+		Assert.Equal("-,battle_target", all("Mark"));
+		player.EnterButton(3);
+		Assert.Equal("battle_target_select,battle_target_select", all("Mark"));
+		player.ExitButton();
+		Assert.Equal("-,-", all("Mark"));
+		player.EnterButton(4);
+		player.StartTargetSelect(new UseAbility());
+		player.ExitButton();
+		Assert.Equal("battle_target,battle_target", all("Mark"));
+		player.EnterButton(2);
+		Assert.Equal("-,-", all("Mark"));
+		EngineHost.Step(1f);
+		Assert.True(!frame.enabled && frame.color.a == 0 && p[1].GetComponent<RectTransform>().anchoredPosition.y == 100);
+		layer.PlaySPEffect(Vector3.one);
+		Assert.Equal("-,+,-,+", all("S") + "," + all("T"));
+		layer.StopSPEffect();
+		layer.DownPlayerAnimation(1);
+
+		layer.HP_DOWN(new CDXTimeLine { who = 0, before = 9, after = 3 });
+		layer.HP_UP(new CDXTimeLine { who = 1, after = 6 });
+		layer.SpUp(new CDXTimeLine { after = 50, flag = 1 });
+		layer.SpDown(new CDXTimeLine { who = 1, after = 20 });
+		layer.MpDown(new CDXTimeLine { who = 1 });
+		layer.MpDown(new CDXTimeLine { what = 2, after = 1 });
+		layer.AbilityResistedEffect(new CDXTimeLine { who = 1, what = 3 });
+		layer.AbLastStand(new CDXTimeLine { who = 1, ability_id = 7 });
+		layer.AbilityHitSucess(new CDXTimeLine { who = 1, ability_id = 5 });
+		layer.StatusIconAdd(new CDXTimeLine { ability_id = 4 });
+		layer.StatusIconLive(new CDXTimeLine { ability_id = 4, after = 1 });
+		layer.Heal(new CDXTimeLine { who = 1, what = 5, flag = 1 });
+		layer.MpDamage(new CDXTimeLine { who = 1, what = 2 }).Subscribe();
+		EngineHost.Step(0.6f);
+		Assert.Equal(new[] { "battle_damage_moji2", "battle_buff_moji1", "battle_state_moji_mp0", "battle_state_moji3", "battle_buff_moji3", "battle_abnormal_moji1", "battle_damage_moji2" },
+			layer.GetComponentsInChildren<DestroyComponent>().Select(Sprite).ToArray());
+		Assert.Equal("0.33,0.67,0.5,0.2,80", string.Join(",", new[] { Part<Slider>(p[0], "Hp").value, Part<Slider>(p[1], "Hp").value, Part<Slider>(p[0], "Sp").value, Part<Slider>(p[1], "Sp").value, p[1].GetComponent<RectTransform>().anchoredPosition.y }.Select(v => v.ToString("0.##")).ToArray()));
+		Assert.Equal("3,6|battle_frame_mp1,battle_frame_mp0|-,-|5|-2", all("Hp") + "|" + all("Mp") + "|" + all("S") + "|" + p[1].GetComponentInChildren<TextMeshProUGUI>().text + "|" + p[1].GetComponentsInChildren<Text>().Last().text);
+		Assert.True(p[0].BuffController().IsFlashing(4));
+		layer.StatusIconLive(new CDXTimeLine { ability_id = 4, after = 2 });
+		Assert.False(p[0].BuffController().IsFlashing(4));
+		layer.DROP_HP_UP(new itemCatchResponse { player_after = new[] { new SingleTurnbattleLogs.currentGuardianState { hp = 7 }, new SingleTurnbattleLogs.currentGuardianState { hp = 8 } } });
+		Assert.Equal("7,8", all("Hp"));
+		layer.PlayerState(new CDXTimeLine { gdata = new SingleTurnbattleLogs.currentGuardianState { hp = 2, buffs = new[] { 10 } } });
+		EngineHost.Step();
+		Assert.Equal("2|icon10", Part<Text>(p[0], "Hp").text + "|" + Part<Transform>(p[0], "Icons").GetChild(0).name);
+
+		var g = Guardian(0, 2, "R");
+		g.after = new SingleTurnbattleLogs.currentGuardianState { hp = 4, mp = 2, buffs = new[] { 7 } };
+		layer.gameObject.SetActive(false);
+		Observable.FromCoroutine(() => layer.Resume(new BattleData { PlayerGuardians = new[] { g }, NextGuardianIndex = 1 })).Subscribe();
+		EngineHost.Step(0.7f);
+		Assert.True(layer.gameObject.activeSelf && p[0].BuffController().Count == 1);
+		Assert.Equal("R,B|4,8|battle_frame_mp2,battle_frame_mp0|-,+", all("Name") + "|" + all("Hp") + "|" + all("Mp") + "|" + all("T"));
 	}
 }

@@ -76,6 +76,11 @@ public class CommonDialogTests
 		EngineHost.Step();
 		Assert.Equal(new[] { DialogButton.BUTTON_BACK }, pressed.ToArray());
 		Assert.False(dialog == null);
+
+		ObservableDialog.CreateSmall("dialog_title101", "next", true).Subscribe();
+		EngineHost.Step(0.5f);
+		Assert.True(dialog == null);
+		Assert.NotNull(Object.FindObjectOfType<CommonDialog>());
 	}
 
 	[Fact]

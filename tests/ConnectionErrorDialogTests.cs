@@ -94,7 +94,10 @@ public class ConnectionErrorDialogTests
 
 		d = Open(null);
 		Assert.Equal("ただいまメンテナンス中です。rc_maintenance", Part(d, "Message").GetComponent<Text>().text);
+		var effect = new GameObject("Effect");
+		effect.transform.SetParent(SingletonBase<ScreenManager>.Instance.ScreenEffectLayer.transform, false);
 		Press(d, "TitleButton");
+		Assert.True(effect == null);
 		Assert.Equal("Login", SingletonBase<ScreenManager>.Instance.CurrentScreen.name);
 
 		ApplicationManager.IsJpApp = false;

@@ -63,6 +63,8 @@ public class GuardianTests
 		Assert.True(TestHost.StepUntil(() => Get<TextMeshProUGUI>(d, "N").text == after.name, 2));
 		Assert.Equal(after.ID, DATAPOOL.ROOT.guardians.First(x => x.uniqueId == "g1").PersonalId);
 		Assert.Equal(before, cells[0].GetComponent<DetailTypeCell>().PBonus.ID);
+		Click(cells[0], "B"); // the next dialog starts from the new personality
+		Assert.Equal(after.name, Text(Dialog<PersonalChangeDialog>(), "Window/BeforeName"));
 	}
 
 	[Fact]
@@ -102,10 +104,10 @@ public class GuardianTests
 	public void DeckPickLeaderRuleThenSaveAndBack()
 	{
 		TestHost.Start();
-		ObservableJRpc.GuardianSetformation(0).Subscribe();
+		ObservableJRpc.GuardianSetformation(1).Subscribe(); // deck 2 in use: the rule reads deck 1
 		var deck = (GuardianDeckScreen)Push(901, "Deck", 0);
 		EngineHost.Step(0.5f);
-		var f = UserData.formation;
+		var f = DATAPOOL.ROOT.userdata.formation[0];
 		int col = System.Array.IndexOf(f, "");
 		var list = (GuardianDeckListScreen)Push(902, "DeckList", null);
 		list.deckIndex = 1;

@@ -115,6 +115,10 @@ public class ShopTests
 		DATAPOOL.ROOT.userdata.coin_free = 4;
 		ShopExtensions.StaminaHealSeqence(null, invoker, 15);
 		EngineHost.Step(0.3f);
+		Press("Window/CancelButton");
+		Assert.Null(Top());
+		ShopExtensions.StaminaHealSeqence(null, invoker, 15);
+		EngineHost.Step(0.3f);
 		Press("Window/OkButton");
 		Assert.Equal("コインが足りません。\nコインを購入しますか？", Say());
 		Assert.Equal(ap.max - 1, DATAPOOL.ROOT.userdata.ap.current);

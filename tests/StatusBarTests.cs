@@ -55,6 +55,9 @@ public class StatusBarTests
 		Part<Button>("Swap").onClick.Invoke();
 		Assert.False(Part<Text>("AtNext").gameObject.activeSelf);
 		Assert.True(Part<Text>("AtFull").gameObject.activeSelf);
+		ud.ap.timeleft = 1;
+		EngineHost.Step(1f);
+		Assert.Equal(new[] { "58", "03:00", "03:00" }, new[] { "Cur", "AtNext", "AtFull" }.Select(Text).ToArray());
 
 		ud.ap.current = 65;
 		ud.rank = 1;

@@ -51,15 +51,13 @@ namespace Datapool
 			return guardians;
 		}
 
-		/// <summary>Puts a guardian the server sent in place of the one with its uniqueId.</summary>
+		/// <summary>Sets the personality the server sent on the guardian held with its uniqueId, so views holding it see the change.</summary>
 		public PlayerGuardianInfo SetGuardian(PlayerGuardianInfo info)
 		{
-			var i = guardians.FindIndex(g => g.uniqueId == info.uniqueId);
-			if (i < 0)
-				guardians.Add(info);
-			else
-				guardians[i] = info;
-			return info;
+			var held = guardians.First(g => g.uniqueId == info.uniqueId);
+			held.personalId = info.personalId;
+			held.PersonalNameRP.Value = held.PersonalityBonus.name;
+			return held;
 		}
 	}
 }

@@ -35,7 +35,6 @@ namespace Datapool.Staticdata
 		{
 			public int id;
 			public int type;
-			public int num;
 		}
 
 		public int ID;

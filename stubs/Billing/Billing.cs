@@ -28,7 +28,7 @@ namespace Billing
 		}
 
 		/// <summary>For tests only: the next purchase of productId answers paid.</summary>
-		public static void AnswerNextPurchasePaid(string productId)
+		internal static void AnswerNextPurchasePaid(string productId)
 		{
 			paidNext.Add(productId);
 		}

@@ -48,13 +48,12 @@ namespace UniRx
 
 	public struct DictionaryReplaceEvent<TKey, TValue>
 	{
-		public DictionaryReplaceEvent(TKey key, TValue oldValue, TValue newValue) : this()
+		public DictionaryReplaceEvent(TKey key, TValue newValue) : this()
 		{
-			Key = key; OldValue = oldValue; NewValue = newValue;
+			Key = key; NewValue = newValue;
 		}
 
 		public TKey Key { get; private set; }
-		public TValue OldValue { get; private set; }
 		public TValue NewValue { get; private set; }
 	}
 
@@ -73,10 +72,9 @@ namespace UniRx
 			get { return inner[key]; }
 			set
 			{
-				TValue old;
-				if (!inner.TryGetValue(key, out old)) { inner[key] = value; return; }
+				if (!inner.ContainsKey(key)) { inner[key] = value; return; }
 				inner[key] = value;
-				if (replace != null) replace.OnNext(new DictionaryReplaceEvent<TKey, TValue>(key, old, value));
+				if (replace != null) replace.OnNext(new DictionaryReplaceEvent<TKey, TValue>(key, value));
 			}
 		}
 

@@ -30,7 +30,6 @@ namespace UniRx
 				if (instance == null)
 				{
 					var go = new GameObject("MainThreadDispatcher");
-					go.hideFlags = HideFlags.HideAndDontSave;
 					DontDestroyOnLoad(go);
 					instance = go.AddComponent<MainThreadDispatcher>();
 				}

@@ -27,20 +27,17 @@ public class UniWebView : MonoBehaviour
 
 	public event InsetsForScreenOreitationDelegate InsetsForScreenOreitation;
 
-	public UniWebViewEdgeInsets insets = new UniWebViewEdgeInsets(0, 0, 0, 0);
+	internal UniWebViewEdgeInsets insets = new UniWebViewEdgeInsets(0, 0, 0, 0);
 
-	public string html { get; private set; }
+	internal string html { get; private set; }
 
-	public string baseUrl { get; private set; }
+	internal bool shown { get; private set; }
 
-	public bool shown { get; private set; }
-
-	public Color backgroundColor { get; private set; } = Color.white;
+	internal Color backgroundColor { get; private set; } = Color.white;
 
 	public void LoadHTMLString(string htmlString, string baseUrl)
 	{
 		html = htmlString;
-		this.baseUrl = baseUrl;
 	}
 
 	// Showing asks the handler (the last one added answers) for the insets of the current orientation.

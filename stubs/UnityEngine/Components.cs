@@ -33,7 +33,6 @@ namespace UnityEngine
         Vector3 m_localScale = Vector3.one;
 
         public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
-        public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
         public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
         public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); } }
@@ -149,9 +148,6 @@ namespace UnityEngine
         internal bool awoken, onEnabled, started, startQueued;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
-        public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutines(c => c.owner == this && c.root == routine); }
-        public void StopCoroutine(Coroutine routine) { EngineHost.StopCoroutines(c => c == routine); }
-        public void StopAllCoroutines() { EngineHost.StopCoroutines(c => c.owner == this); }
     }
 
     public class ScriptableObject : Object
@@ -165,7 +161,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal int waitFrame;
@@ -179,33 +174,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
-    // Assets load at once here, so every operation is already done when it is returned.
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get { return true; } }
-    }
+    // Assets load at once here, so yielding an operation waits one frame.
+    public class AsyncOperation : YieldInstruction { }
 }

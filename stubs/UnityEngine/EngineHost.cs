@@ -188,7 +188,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, root = routine };
+            var c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             coroutines.Add(c);
             Advance(c);
@@ -207,7 +207,6 @@ namespace UnityEngine
             var w = c.wait;
             if (w is WaitForSeconds) return Time.time + 1e-5f >= c.waitStart + ((WaitForSeconds)w).seconds;
             if (w is Coroutine) return ((Coroutine)w).done;
-            if (w is CustomYieldInstruction) return !((CustomYieldInstruction)w).keepWaiting;
             return true;
         }
 
@@ -223,7 +222,7 @@ namespace UnityEngine
                 catch (Exception e) { c.done = true; Debug.LogException(e, c.owner); return; }
                 if (!moved) { c.stack.Pop(); continue; }
                 var y = top.Current;
-                if (y is IEnumerator && !(y is CustomYieldInstruction)) { c.stack.Push((IEnumerator)y); continue; }
+                if (y is IEnumerator) { c.stack.Push((IEnumerator)y); continue; }
                 c.wait = y;
                 c.waitFrame = Time.frameCount;
                 c.waitStart = Time.time;
@@ -286,8 +285,6 @@ namespace UnityEngine
         static double t;
         public static float time { get { return (float)t; } }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
-        public static float realtimeSinceStartup { get { return time; } }
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)

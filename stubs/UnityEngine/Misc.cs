@@ -13,7 +13,6 @@ namespace UnityEngine
     public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    [Flags] public enum HideFlags { None = 0, HideAndDontSave = 61 }
 
     public static class Debug
     {
@@ -104,7 +103,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     public abstract class PropertyAttribute : Attribute { }
-    public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+    public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute

@@ -21,8 +21,6 @@ namespace UnityEngine
             set { var c = this as Component; if (c != null && c.m_gameObject != null) c.m_gameObject.m_name = value; else m_name = value; }
         }
 
-        public HideFlags hideFlags { get; set; }
-
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && m_destroyed); }
         public override int GetHashCode() { return id; }

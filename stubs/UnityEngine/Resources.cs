@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine asset loading: Resources and AssetBundle read the asset folder
+// Stand-in for UnityEngine asset loading: Resources reads the asset folder
 // (<program dir>/Resources): *.prefab JSON objects, *.sprites sprite sheets (blank art), *.mat
 // materials, *.txt/*.json/*.bytes text assets. Also the asset types themselves.
 using System;
@@ -253,11 +253,10 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
+            return new Sprite { texture = texture, rect = rect };
         }
     }
 
@@ -279,33 +278,6 @@ namespace UnityEngine
         public Texture mainTexture { get; set; }
     }
 
-    // A bundle is a folder under the asset folder; its assets are its files (by name, with or without extension).
-    public class AssetBundle : Object
-    {
-        string folder;
-
-        public static AssetBundle LoadFromFile(string path)
-        {
-            var dir = Path.Combine(Resources.Folder, path);
-            if (!Directory.Exists(dir)) { Debug.LogError("Unable to open archive file: " + path); return null; }
-            return new AssetBundle { folder = dir, name = Path.GetFileName(dir.TrimEnd('/', '\\')) };
-        }
-
-        public T LoadAsset<T>(string name) where T : Object
-        {
-            var file = Path.GetFileName(name);
-            var noExt = Path.GetFileNameWithoutExtension(name);
-            var match = Files().Where(f => string.Equals(Path.GetFileName(f), file, StringComparison.OrdinalIgnoreCase))
-                .Concat(Files().Where(f => string.Equals(Path.GetFileNameWithoutExtension(f), noExt, StringComparison.OrdinalIgnoreCase)));
-            return (T)match.Select(f => Resources.FindIn(Path.Combine(Path.GetDirectoryName(f), Path.GetFileNameWithoutExtension(f)), typeof(T))).FirstOrDefault(a => a != null);
-        }
-        public T[] LoadAllAssets<T>() where T : Object { return Resources.FindAllIn(folder, typeof(T)).Cast<T>().ToArray(); }
-        public void Unload(bool unloadAllLoadedObjects)
-        {
-            if (unloadAllLoadedObjects) foreach (var f in Files()) foreach (var a in Resources.Assets(f)) Resources.UnloadAsset(a);
-            m_destroyed = true;
-        }
-
-        IEnumerable<string> Files() { return Directory.GetFiles(folder, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal); }
-    }
+    // The game keeps bundle records (LoadedAssetBundle) but loads nothing through a bundle here.
+    public class AssetBundle : Object { }
 }

@@ -8,10 +8,7 @@ namespace Unity.Linq
 {
 	public enum TransformCloneType
 	{
-		KeepOriginal,
-		FollowParent,
-		Origin,
-		DoNothing
+		KeepOriginal
 	}
 
 	public static class GameObjectExtensions
@@ -73,21 +70,10 @@ namespace Unity.Linq
 		}
 
 		// Clones childOriginal as the last child of parent, keeping the original's name.
-		public static GameObject Add(this GameObject parent, GameObject childOriginal, TransformCloneType cloneType = TransformCloneType.KeepOriginal, bool? setActive = null, string specifiedName = null)
+		public static GameObject Add(this GameObject parent, GameObject childOriginal, TransformCloneType cloneType = TransformCloneType.KeepOriginal, bool? setActive = null)
 		{
-			var child = (GameObject)Object.Instantiate(childOriginal, parent.transform, cloneType == TransformCloneType.DoNothing);
-			child.name = specifiedName ?? childOriginal.name;
-			var t = child.transform;
-			if (cloneType == TransformCloneType.FollowParent)
-			{
-				t.localPosition = parent.transform.localPosition;
-				t.localScale = parent.transform.localScale;
-			}
-			else if (cloneType == TransformCloneType.Origin)
-			{
-				t.localPosition = Vector3.zero;
-				t.localScale = Vector3.one;
-			}
+			var child = (GameObject)Object.Instantiate(childOriginal, parent.transform, false);
+			child.name = childOriginal.name;
 			if (setActive.HasValue)
 				child.SetActive(setActive.Value);
 			return child;
@@ -101,22 +87,20 @@ namespace Unity.Linq
 			return child;
 		}
 
-		public static void Destroy(this GameObject self, bool useDestroyImmediate = false, bool detachParent = false)
+		public static void Destroy(this GameObject self, bool useDestroyImmediate = false)
 		{
 			if (self == null)
 				return;
-			if (detachParent)
-				self.transform.SetParent(null, true);
 			if (useDestroyImmediate)
 				Object.DestroyImmediate(self);
 			else
 				Object.Destroy(self);
 		}
 
-		public static void Destroy(this IEnumerable<GameObject> source, bool useDestroyImmediate = false, bool detachParent = false)
+		public static void Destroy(this IEnumerable<GameObject> source, bool useDestroyImmediate = false)
 		{
 			foreach (var go in source.ToArray())
-				go.Destroy(useDestroyImmediate, detachParent);
+				go.Destroy(useDestroyImmediate);
 		}
 	}
 }

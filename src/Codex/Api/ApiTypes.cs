@@ -120,8 +120,8 @@ namespace Codex
 
 		public static int deckIndex { get { return data.deck_index; } }
 
-		/// <summary>The formation of the deck in use.</summary>
-		public static string[] formation { get { return data.formation[data.deck_index - 1]; } }
+		/// <summary>The formation of deck 1, the one with the leader rule.</summary>
+		public static string[] formation { get { return data.formation[0]; } }
 
 		public static int Coin()
 		{
@@ -178,7 +178,6 @@ namespace Codex
 
 	public class JRpcSession
 	{
-		public string method;
 		public string resultcode;
 	}
 

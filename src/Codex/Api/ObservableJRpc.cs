@@ -35,7 +35,7 @@ namespace Codex
 					}
 					var rpcError = error as JsonRpcException;
 					var code = rpcError != null ? rpcError.code : "rc_error";
-					TemporarilySaved.lastErrorSession = new JRpcSession { method = method, resultcode = code };
+					TemporarilySaved.lastErrorSession = new JRpcSession { resultcode = code };
 					if (rpcError != null && rpcError.data != null && rpcError.data.Type == JTokenType.String)
 						TemporarilySaved.maintenanceMessage = (string)rpcError.data;
 					SingletonBase<ScreenManager>.Instance.ShowDialog("ConnectionErrorDialog", new ConnectionErrorDialogParams(code), false)

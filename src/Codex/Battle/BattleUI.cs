@@ -177,7 +177,6 @@ namespace Codex
 		List<int> played = new List<int>();
 
 		public IList<int> Played { get { return played; } }
-		public bool IsLoaded(int id) { return loaded.Contains(id); }
 
 		public IObservable<Unit> LoadAsync(int id)
 		{

@@ -50,19 +50,17 @@ namespace Codex
         [SerializeField]
         private WebViewSizeSetting webView;
 
-        public WebViewSetting Setting { get; private set; }
-
         protected override IEnumerator BeforeInitializeScreen(IObservable<Unit> initialRequestDataAsObservable)
         {
-            Setting = Argument as WebViewSetting;
-            if (Setting == null)
+            var setting = Argument as WebViewSetting;
+            if (setting == null)
             {
                 CodexUtil.DError("WebViewSettingIsNull " + gameObject.name);
                 yield break;
             }
-            titleText.text = Setting.title;
+            titleText.text = setting.title;
             // The page is opened through a redirect, since the view takes an HTML string.
-            webView.showWebView(string.Format("<meta http-equiv=\"refresh\" content=\"0;url={0}\">", Setting.url));
+            webView.showWebView(string.Format("<meta http-equiv=\"refresh\" content=\"0;url={0}\">", setting.url));
             closeButton.OnClickAsObservable().Subscribe(_ =>
             {
                 webView.HideWebView();

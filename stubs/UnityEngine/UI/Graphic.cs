@@ -10,7 +10,6 @@ namespace UnityEngine
 	{
 		public Vector3 position;
 		public Color32 color;
-		public Vector2 uv0;
 	}
 }
 
@@ -21,15 +20,11 @@ namespace UnityEngine.UI
 		readonly List<UIVertex> m_Verts = new List<UIVertex>();
 		readonly List<int> m_Indices = new List<int>();
 
-		public int currentVertCount { get { return m_Verts.Count; } }
-
 		public void Clear()
 		{
 			m_Verts.Clear();
 			m_Indices.Clear();
 		}
-
-		public void AddVert(UIVertex v) { m_Verts.Add(v); }
 
 		public void AddTriangle(int idx0, int idx1, int idx2)
 		{
@@ -116,10 +111,10 @@ namespace UnityEngine.UI
 		{
 			Color32 c = m_Color;
 			vh.AddUIVertexQuad(new[] {
-				new UIVertex { position = new Vector3(x0, y0, 0f), color = c, uv0 = new Vector2(0f, 0f) },
-				new UIVertex { position = new Vector3(x0, y1, 0f), color = c, uv0 = new Vector2(0f, 1f) },
-				new UIVertex { position = new Vector3(x1, y1, 0f), color = c, uv0 = new Vector2(1f, 1f) },
-				new UIVertex { position = new Vector3(x1, y0, 0f), color = c, uv0 = new Vector2(1f, 0f) } });
+				new UIVertex { position = new Vector3(x0, y0, 0f), color = c },
+				new UIVertex { position = new Vector3(x0, y1, 0f), color = c },
+				new UIVertex { position = new Vector3(x1, y1, 0f), color = c },
+				new UIVertex { position = new Vector3(x1, y0, 0f), color = c } });
 		}
 	}
 

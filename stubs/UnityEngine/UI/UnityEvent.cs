@@ -27,8 +27,6 @@ namespace UnityEngine.Events
 
 		public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
 
-		public void RemoveListener(UnityAction<T0> call) { m_Calls.RemoveAll(c => c == call); }
-
 		public void Invoke(T0 arg0)
 		{
 			foreach (var call in m_Calls.ToArray())

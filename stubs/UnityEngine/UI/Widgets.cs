@@ -1,5 +1,5 @@
 // Stand-in for the UnityEngine.UI widgets as plain state: Image, RawImage, Text, Selectable, Button,
-// Slider, Dropdown. Button.onClick.Invoke() (or OnPointerClick) is how a host presses a button.
+// Slider, Dropdown. Button.onClick.Invoke() is how a host presses a button.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -92,27 +92,15 @@ namespace UnityEngine.UI
 			get { return m_TargetGraphic != null ? m_TargetGraphic as Image : GetComponent<Image>(); }
 			set { m_TargetGraphic = value; }
 		}
-
-		public bool IsInteractable()
-		{
-			return m_Interactable;
-		}
 	}
 
-	public class Button : Selectable, IPointerClickHandler
+	public class Button : Selectable
 	{
 		public class ButtonClickedEvent : UnityEvent { }
 
 		ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
 		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
-
-		// A tap presses the button only while it is active and interactable.
-		public void OnPointerClick(PointerEventData eventData)
-		{
-			if (IsActive() && IsInteractable())
-				m_OnClick.Invoke();
-		}
 	}
 
 	public class Slider : Selectable
@@ -120,10 +108,6 @@ namespace UnityEngine.UI
 		[SerializeField] float m_MinValue = 0f;
 		[SerializeField] float m_MaxValue = 1f;
 		[SerializeField] float m_Value;
-
-		public float minValue { get { return m_MinValue; } set { m_MinValue = value; this.value = m_Value; } }
-
-		public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; this.value = m_Value; } }
 
 		public float value { get { return m_Value; } set { m_Value = Mathf.Clamp(value, m_MinValue, m_MaxValue); } }
 	}
@@ -142,8 +126,6 @@ namespace UnityEngine.UI
 		List<OptionData> m_Options = new List<OptionData>();
 		DropdownEvent m_OnValueChanged = new DropdownEvent();
 		int m_Value;
-
-		public List<OptionData> options { get { return m_Options; } set { m_Options = value; } }
 
 		public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
