@@ -16,8 +16,8 @@ namespace GameServerStub
 		/// <summary>An answer with a result code (a Result_code ID) instead of a result.</summary>
 		class ResultCode : Exception
 		{
-			public readonly JToken Data;
-			public ResultCode(string code, JToken data = null) : base(code) { Data = data; }
+			public readonly JToken Detail;
+			public ResultCode(string code, JToken data = null) : base(code) { Detail = data; }
 		}
 
 		HttpListener listener;
@@ -72,7 +72,7 @@ namespace GameServerStub
 					{
 						{ "code", -32000 },
 						{ "message", code != null ? code.Message : "rc_error" },
-						{ "data", code != null ? code.Data : JValue.CreateString(e.Message) },
+						{ "data", code != null ? code.Detail : JValue.CreateString(e.Message) },
 					};
 				}
 				answer["id"] = id;

@@ -166,7 +166,7 @@ namespace Codex
 
 		public static UnityEngine.Sprite ActionSprite(Ability abi)
 		{
-			return SpriteLoader.loadSprite("battle_element" + abi.element);
+			return CodexUtil.ElementSprite(abi.element);
 		}
 
 		static string Icon(int id) { return ThumbnailSpriteBatchLoader.SpriteName(id, GuardianThumnailType.Icon); }

@@ -7,30 +7,16 @@ using Codex.Api;
 
 namespace Codex
 {
-	/// <summary>The boot: loads the master data and the player's state from the game server.</summary>
-	public class ApplicationManager : MonoBehaviour
+	/// <summary>
+	/// The boot: loads the master data and the player's state from the game server. Its one
+	/// instance also runs the game-server calls' coroutines.
+	/// </summary>
+	public class ApplicationManager : SingletonBase<ApplicationManager>
 	{
 		/// <summary>True for the Japanese build, false for the English one.</summary>
 		public static bool IsJpApp = true;
 
 		public static bool IsBooted { get; private set; }
-
-		static ApplicationManager instance;
-
-		/// <summary>Also runs the game-server calls' coroutines.</summary>
-		public static ApplicationManager Instance
-		{
-			get
-			{
-				if (instance == null)
-				{
-					var go = new GameObject("ApplicationManager");
-					DontDestroyOnLoad(go);
-					instance = go.AddComponent<ApplicationManager>();
-				}
-				return instance;
-			}
-		}
 
 		/// <summary>
 		/// Fills a new DATAPOOL.ROOT with every table and the player's state, done on the frame after

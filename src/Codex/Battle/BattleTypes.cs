@@ -233,8 +233,6 @@ namespace Codex
 			public int mp;
 			public int[] buffs;
 		}
-
-		public List<CDXTimeLine> timeline = new List<CDXTimeLine>();
 	}
 
 	/// <summary>Answer to picking up a dropped item: the party's state after it.</summary>
