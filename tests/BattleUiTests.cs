@@ -8,6 +8,7 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestHost;
 
 public class BattleUiTests
 {
@@ -20,7 +21,6 @@ public class BattleUiTests
 		return go;
 	}
 
-	static T Part<T>(Component c, string path) where T : Component { return c.transform.Find(path).GetComponent<T>(); }
 	static string Sprite(Component c) { return c.GetComponent<Image>().sprite.name; }
 	static BossUIController Boss() { return Scene("EnemyLayer", "battle").GetComponentInChildren<BossUIController>(); }
 	static float Bar(BossHpGaugeController g, string bar) { return Part<Slider>(g, bar).value; }

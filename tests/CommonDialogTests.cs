@@ -4,6 +4,7 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestHost;
 using DialogId = CONSTPARAM.Dialogcommon.ENUM_ID;
 
 public class CommonDialogTests
@@ -17,11 +18,6 @@ public class CommonDialogTests
 		dialog().Subscribe(pressed.Add, e => { throw e; }, () => completed = true);
 		EngineHost.Step(0.5f);
 		return Object.FindObjectOfType<CommonDialog>();
-	}
-
-	static T Part<T>(CommonDialog dialog, string name) where T : Component
-	{
-		return dialog.transform.Find(name).GetComponent<T>();
 	}
 
 	[Fact]

@@ -28,6 +28,12 @@ public static class TestHost
 			EngineHost.Step();
 	}
 
+	/// <summary>The component T of the object at path below c.</summary>
+	public static T Part<T>(Component c, string path) where T : Component
+	{
+		return c.transform.Find(path).GetComponent<T>();
+	}
+
 	/// <summary>Steps the frame loop until the condition holds or the game time runs out.</summary>
 	public static bool StepUntil(System.Func<bool> done, float seconds = 10f)
 	{
