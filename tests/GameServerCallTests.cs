@@ -40,8 +40,6 @@ public class GameServerCallTests
 	public void AnErrorOpensTheDialogAndRetrySendsTheCallAgain()
 	{
 		TestHost.Start();
-		if (DATAPOOL.ROOT.userdata.ap.current < 10)
-			Run(ObservableJRpc.UseCoinRequest(11));
 		bool done = false;
 		ObservableJRpc.StageStart(2, 200001).Subscribe(_ => done = true);
 		EngineHost.Step(0.5f);

@@ -173,13 +173,6 @@ public class SmallComponentTests
 		Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Crypt.GenerateMD5Hash("abc"));
 		Assert.Equal("gachadetail/jp/", DatapoolApi.GACHA_DETAIL_URL);
 		ApplicationManager.IsJpApp = false;
-		try
-		{
-			Assert.Equal("rankingdetail/en/", DatapoolApi.RANKING_DETAIL_URL);
-		}
-		finally
-		{
-			ApplicationManager.IsJpApp = true;
-		}
+		Assert.Equal("rankingdetail/en/", DatapoolApi.RANKING_DETAIL_URL);
 	}
 }
