@@ -31,9 +31,9 @@ public class GameServerCallTests
 		Run(ObservableJRpc.StageStart(1, 200001));
 		Assert.Equal(user.ap.max - 10, DATAPOOL.ROOT.userdata.ap.current);
 
-		var g3 = Run(ObservableJRpc.GuardianPersonal("g3", 4));
-		Assert.Equal(4, g3.personalId);
-		Assert.Same(g3, DATAPOOL.ROOT.guardians.Find(g => g.uniqueId == "g3"));
+		var g1 = Run(ObservableJRpc.GuardianPersonal("g1", 2));
+		Assert.Equal(2, g1.personalId);
+		Assert.Same(g1, DATAPOOL.ROOT.guardians.Find(g => g.uniqueId == "g1"));
 	}
 
 	[Fact]

@@ -48,7 +48,26 @@ namespace Codex
 
 		bool buttonEnable = true;
 
+		// The unlocked look as built; SetData starts from it, so a cell filled again shows what a
+		// fresh one would.
+		Sprite openSprite;
+		Color openButtonColor, openNameColor, openDetailColor, openOutlineColor;
+		Material openNameMat;
+		Vector2 unlockLevelPosition;
+
 		public Personalitybonus PBonus { get { return pBonus; } }
+
+		protected override void Awake()
+		{
+			base.Awake();
+			openSprite = image.sprite;
+			openButtonColor = SelectButton.image.color;
+			openNameMat = TypeName.fontSharedMaterial;
+			openNameColor = TypeName.color;
+			openDetailColor = TypeDetail.color;
+			openOutlineColor = DetailOutline.effectColor;
+			unlockLevelPosition = UnlockLevel.rectTransform.anchoredPosition;
+		}
 
 		public void SetData( Personalitybonus pb, PlayerGuardianInfo guardianInfo )
 		{
@@ -57,6 +76,13 @@ namespace Codex
 			this.pBonus = pb;
 			this.gInfo = guardianInfo;
 			this.Unlock.SetActive(false);
+			image.sprite = openSprite;
+			SelectButton.interactable = buttonEnable = true;
+			SelectButton.image.color = openButtonColor;
+			TypeName.fontSharedMaterial = openNameMat;
+			TypeName.color = openNameColor;
+			TypeDetail.color = openDetailColor;
+			DetailOutline.effectColor = openOutlineColor;
 			TypeName.text = pBonus.name;
 			Shadow.text = pBonus.name;
 			TypeDetail.text = pBonus.explain;
@@ -73,9 +99,8 @@ namespace Codex
 				UnlockLevel.text = pBonus.reincarnation.ToString();;
 				if (!ApplicationManager.IsJpApp)
 				{
-					Vector2 anchoredPosition = this.UnlockLevel.rectTransform.anchoredPosition;
-					// Outside the JP app the level text moves 75 units right; calling SetData
-					// again moves it another 75.
+					Vector2 anchoredPosition = unlockLevelPosition;
+					// Outside the JP app the level text sits 75 units right of where it was built.
 					this.UnlockLevel.rectTransform.anchoredPosition = new Vector2(anchoredPosition.x + ENG_TEXT_TRANSLATE, anchoredPosition.y);
 				}
 				TypeName.fontSharedMaterial = DisableMat;

@@ -66,12 +66,12 @@ namespace Codex
 				}
 
 				// Click, dialog, chosen id and server call form one chain; the reply redraws the
-				// view.
+				// view. A call given up on the error dialog ends only itself, so later taps still work.
 				types.Select( x => x.onClickAsObservable() )
 					.Merge()
 					.SelectMany( cell => SingletonBase<ScreenManager>.Instance.ShowDialog(resPersonalChangeDialog, new PersonalChangeDialogInfo(data, cell.PBonus)).Select( go => go.GetComponent<PersonalChangeDialog>() ) )
 					.SelectMany( dialog => dialog.onClickButton() )
-					.SelectMany( id => ObservableJRpc.GuardianPersonal( data.uniqueId, id ) )
+					.SelectMany( id => ObservableJRpc.GuardianPersonal( data.uniqueId, id ).CatchIgnore( (Exception _) => { } ) )
 					.Subscribe( gd => UpdateView(gd) )
 					.AddTo( gameObject );
 			}
@@ -84,12 +84,10 @@ namespace Codex
 			Shadow.text = pBonus.name;
 			DetailText.text = pBonus.explain;
 
-			int reincarnationCount = PlayerSkillExtension.ReincarnationCount( DATAPOOL.ROOT.playerskill );
-
-			// Filtered again with the new PersonalId, so cells are reused in order; only the first
-			// reincarnationCount of them are updated.
+			// Filtered again with the new PersonalId, so cells are reused in order and each is filled
+			// again.
 			var infos = DATAPOOL.ROOT.Personalitybonus.Values.Where( x => x.ID != pInfo.PersonalId ).ToArray();
-			foreach( var item in infos.Indexed().Where( t => t.Index < reincarnationCount ) )
+			foreach( var item in infos.Indexed() )
 			{
 				types[ item.Index ].SetData( item.Element, pInfo );
 			}

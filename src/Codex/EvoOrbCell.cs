@@ -26,6 +26,16 @@ namespace Codex
 		public bool isFull;
 		public Playerguardian_orb orb;
 
+		protected override void Awake()
+		{
+			base.Awake();
+			// One click subscription for the cell's life, however often SetData runs.
+			selfButton.OnClickAsObservable().SelectMany( _ => ObservableDialog.Create(CONSTPARAM.Dialogcommon.ENUM_ID.PIECE_INFO) )
+				.ForEachAsync( db => { SingletonBase<ScreenManager>.Instance.CloseDialog(); } )
+				.Subscribe()
+				.AddTo( this );
+		}
+
 		public IObservable<Unit> SetDataAsync( int id, int num, int havenum )
 		{
 			return Observable.FromCoroutine( () => SetData(id, num, havenum) );
@@ -47,12 +57,6 @@ namespace Codex
 			{
 				HaveNum.color = Color.red;
 			}
-
-			// Every SetData call adds another click subscription to the button.
-			selfButton.OnClickAsObservable().SelectMany( _ => ObservableDialog.Create(CONSTPARAM.Dialogcommon.ENUM_ID.PIECE_INFO) )
-				.ForEachAsync( db => { SingletonBase<ScreenManager>.Instance.CloseDialog(); } )
-				.Subscribe()
-				.AddTo( this );
 
 			yield break;
 		}

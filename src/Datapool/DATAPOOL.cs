@@ -42,7 +42,6 @@ namespace Datapool
 		public int stageId;
 		public userdata_t userdata;
 		public people_get_t people_get;
-		public playerskill_t playerskill;
 		public List<PlayerGuardianInfo> guardians = new List<PlayerGuardianInfo>();
 		public List<helper_list_t> helpers = new List<helper_list_t>();
 

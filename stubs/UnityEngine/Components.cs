@@ -166,6 +166,7 @@ namespace UnityEngine
         internal int waitFrame;
         internal float waitStart;
         internal bool done;
+        internal bool failed;
     }
 
     public sealed class WaitForSeconds : YieldInstruction

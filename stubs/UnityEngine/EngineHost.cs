@@ -76,6 +76,8 @@ namespace UnityEngine
             {
                 if (c.done) continue;
                 if (!c.owner || !c.owner.gameObject.activeInHierarchy) c.done = true;
+                // A coroutine that threw also stops the ones that wait on it.
+                else if (c.wait is Coroutine && ((Coroutine)c.wait).failed) c.done = c.failed = true;
                 else if (Ready(c)) Advance(c);
             }
             coroutines.RemoveAll(c => c.done);
@@ -219,7 +221,7 @@ namespace UnityEngine
                 var top = c.stack.Peek();
                 bool moved;
                 try { moved = top.MoveNext(); }
-                catch (Exception e) { c.done = true; Debug.LogException(e, c.owner); return; }
+                catch (Exception e) { c.done = c.failed = true; Debug.LogException(e, c.owner); return; }
                 if (!moved) { c.stack.Pop(); continue; }
                 var y = top.Current;
                 if (y is IEnumerator) { c.stack.Push((IEnumerator)y); continue; }

@@ -42,11 +42,6 @@ namespace Codex.Api
 		public int chargeMoneyThisMonth;
 	}
 
-	public class playerskill_t
-	{
-		public int reincarnation;
-	}
-
 	/// <summary>A guardian lent by another player.</summary>
 	public class helper_gd_t : PlayerGuardianInfo
 	{
@@ -145,14 +140,6 @@ namespace Codex
 		public static bool canDeckStart(int deckIndex)
 		{
 			return getDeck(deckIndex + 1)[0] != null;
-		}
-	}
-
-	public static class PlayerSkillExtension
-	{
-		public static int ReincarnationCount(playerskill_t skill)
-		{
-			return skill == null ? 0 : skill.reincarnation;
 		}
 	}
 

@@ -36,7 +36,6 @@ namespace Codex
 				}
 				pool.userdata = state("userdata").ToObject<userdata_t>();
 				pool.people_get = state("people_get").ToObject<people_get_t>();
-				pool.playerskill = state("playerskill").ToObject<playerskill_t>();
 				pool.guardians = state("guardians").ToObject<List<PlayerGuardianInfo>>();
 				pool.helpers = state("helpers").ToObject<List<helper_list_t>>();
 				pool.uid = pool.userdata.uid;

@@ -9,7 +9,7 @@ namespace Codex
 	/// <summary>
 	/// Game-server calls as observables. The request is sent at once; its answer arrives on the
 	/// frame loop. An error answer opens ConnectionErrorDialog: retry sends the request again,
-	/// close ends the stream without a value.
+	/// close or ok fails the stream with that error, which stops a coroutine waiting on it.
 	/// </summary>
 	public static class ObservableJRpc
 	{
@@ -39,7 +39,7 @@ namespace Codex
 					if (rpcError != null && rpcError.data != null && rpcError.data.Type == JTokenType.String)
 						TemporarilySaved.maintenanceMessage = (string)rpcError.data;
 					SingletonBase<ScreenManager>.Instance.ShowDialog("ConnectionErrorDialog", new ConnectionErrorDialogParams(code), false)
-						.SelectMany(go => go.GetComponent<ConnectionErrorDialog>().SetDialogObservable(subject.OnCompleted, () => Send(method, param, subject)))
+						.SelectMany(go => go.GetComponent<ConnectionErrorDialog>().SetDialogObservable(() => subject.OnError(error), () => Send(method, param, subject)))
 						.Subscribe();
 				}));
 		}

@@ -1,17 +1,19 @@
 using System.Collections;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using UniRx;
 
 namespace Codex
 {
 	/// <summary>
 	/// Deck editing screen (key 24): one cell per deck slot. Argument is the 0-based deck index,
-	/// else the last used deck.
+	/// else the last used deck. Tapping a slot opens the pick list (key 25) for that column.
 	/// </summary>
 	public class GuardianDeckScreen : ScreenBase
 	{
 		[SerializeField] GuardianCellController[] columns = new GuardianCellController[0];
+		[SerializeField] Button[] columnButtons = new Button[0];
 
 		int deckIndex;
 
@@ -24,7 +26,25 @@ namespace Codex
 		{
 			var arg = Argument as int?;
 			deckIndex = arg != null ? (int)arg + 1 : UserData.deckIndex;
+			for( int i = 0; i < columnButtons.Length; i++ )
+			{
+				var column = i + 1;
+				columnButtons[i].OnClickAsObservable().Subscribe( _ => OpenDeckList(column) ).AddTo(this);
+			}
 			yield return resetDeckGuardian();
+		}
+
+		/// <summary>
+		/// The list builds for its deck in its own lifecycle, which starts on a later frame, so
+		/// its fields are set right after the push.
+		/// </summary>
+		void OpenDeckList( int column )
+		{
+			SingletonBase<ScreenManager>.Instance.PushScreen(25).Subscribe();
+			var list = (GuardianDeckListScreen)SingletonBase<ScreenManager>.Instance.CurrentScreen;
+			list.deckIndex = deckIndex;
+			list.columnIndex = column;
+			list.deckScreen = this;
 		}
 
 		/// <summary>
