@@ -83,7 +83,7 @@ public class ShopTests
 		Press("RightButton");
 		Assert.Equal("BonusShop", ScreenManager.Instance.CurrentScreen.name);
 		Assert.False(ShopExtensions.NeedGuardianPermission());
-		ScreenManager.Instance.CloseDialog(true);
+		Assert.Null(Top());
 		ShopExtensions.OpenShopScreen(invoker);
 		EngineHost.Step(0.3f);
 		ShopExtensions.OpenCoinShopScreen(invoker, 15);

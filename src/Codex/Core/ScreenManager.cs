@@ -161,7 +161,7 @@ namespace Codex
             } while (noKeepSet);
         }
 
-        /// <summary>Replaces every open screen with the screen of the key.</summary>
+        /// <summary>Replaces every open screen with the screen of the key and closes the open dialogs.</summary>
         public IObservable<GameObject> SetNextScreen(int key, object arg = null)
         {
             return OpenScreen(key, arg, false);
@@ -214,6 +214,7 @@ namespace Codex
                     Destroy(screen.gameObject);
                 }
                 screenStack.Clear();
+                CloseDialog(false, true);
             }
             return Open(Resources.Load<GameObject>(row.prefab), arg, row, false, row.prefab);
         }
