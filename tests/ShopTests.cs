@@ -161,6 +161,13 @@ public class ShopTests
 		EngineHost.Step(0.3f);
 		Assert.Equal("PackPurchaseResultDialog", Top().name);
 		Assert.Same(ShopExtensions.getShop_sell(31), Top().GetComponent<ScreenBase>().Argument);
+		var coins = Object.Instantiate(Resources.Load<GameObject>("Scenes/ShopItemCell"), cell.transform.parent).GetComponent<ShopItemCell>();
+		coins.CreateAsObservable(ShopExtensions.getShop_sell(21), "120").Subscribe();
+		EngineHost.Step(0.3f);
+		Billing.BillingStore.AnswerNextPurchasePaid("coin_100");
+		coins.transform.Find("Buy").GetComponent<Button>().onClick.Invoke();
+		EngineHost.Step(0.3f);
+		Assert.Equal(1, Top().parent.childCount);
 
 		ApplicationManager.IsJpApp = false;
 		cell.CreateAsObservable(ShopExtensions.getShop_sell(32), "1.99").Subscribe();

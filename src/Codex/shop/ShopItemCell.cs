@@ -110,9 +110,9 @@ namespace Codex.shop
 					//課金演出      
 					SingletonBase<ScreenManager>.Instance.ShowConnecting();
 					
-					// A new completion subscription is added on every accepted tap and lives until
-					// this object is destroyed.
-					SingletonBase<PurchaseManager>.Instance.OnCompletePurchaseObservable().Subscribe(
+					// Each accepted tap takes only the next result, that of its own purchase
+					// (PurchaseManager answers purchases in order).
+					SingletonBase<PurchaseManager>.Instance.OnCompletePurchaseObservable().First().Subscribe(
 						(result) =>
 						{
 
