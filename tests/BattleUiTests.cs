@@ -46,11 +46,17 @@ public class BattleUiTests
 		EngineHost.Step(1.6f);
 		Assert.Equal(new[] { 0f, 0.75f, 0.75f }, new[] { Bar(bars[0], "RedBar"), Bar(bars[1], "RedBar"), Bar(bars[1], "ForBar") });
 		Assert.Equal(new[] { Color.red, Color.white }, bars.Select(b => Part<Image>(b, "RedBar").color).ToArray());
-		boss.HpUp(150, 180);
+		boss.HpDown(150, 50, -100);
+		EngineHost.Step(1.1f);
+		boss.HpUp(50, 180);
 		EngineHost.Step(1.1f);
 		Assert.Equal(0.9f, Bar(bars[1], "RedBar"), 3);
+		Assert.Equal(Color.white, Part<Image>(bars[1], "RedBar").color);
+		boss.HpDown(180, 170, -10);
+		EngineHost.Step(0.3f);
 		boss.SetHp(80, 1);
-		Assert.Equal(new[] { 0.8f, 1f }, bars.Select(b => Bar(b, "ForBar")).ToArray());
+		EngineHost.Step(1f);
+		Assert.Equal(new[] { 0.8f, 0.8f, 1f, 1f }, bars.SelectMany(b => new[] { Bar(b, "ForBar"), Bar(b, "RedBar") }).ToArray());
 		boss.SetHp(50, 2);
 		Assert.Equal(new[] { 0f, 0.25f }, bars.Select(b => Bar(b, "RedBar")).ToArray());
 	}

@@ -77,9 +77,10 @@ namespace Codex
 
     public void SetAfter(int afterValue)
     {
-      // Cancels only tweens on this object, not those SetDamage and SetHeal start on hpRedBar's
-      // object, which can still overwrite the value set here.
+      // Cancels the tweens on this object and those SetDamage and SetHeal start on hpRedBar's
+      // object, so none overwrites the value set here.
       LeanTween.cancel(gameObject);
+      LeanTween.cancel(hpRedBar.gameObject);
 
       currentHp = afterValue;
       hpForBar.value = currentHp / maxHp;
@@ -160,6 +161,8 @@ namespace Codex
       LeanTween.value(hpRedBar.gameObject, beforeValue, afterValue, 1f)
         .setOnUpdate((value) =>
         {
+          if (value >= 0.3f)
+            hpRedBar.GetComponent<Image>().color = Color.white;
           hpForBar.value = value;
           hpRedBar.value = value;
         });
