@@ -20,6 +20,9 @@ public class GameServerCallTests
 		TestHost.Start();
 		Run(ObservableJRpc.GuardianSetformation(1, 1, 2, "g3"));
 		Assert.Equal(2, DATAPOOL.ROOT.userdata.deck_index);
+		ObservableJRpc.GuardianSetformation(1, 1, 5, "g3").Subscribe(); // column 5 of a 4-column deck
+		EngineHost.Step(0.1f);
+		Assert.Equal("rc_error", TemporarilySaved.lastErrorSession.resultcode);
 		Run(ObservableJRpc.GuardianSetformation(0));
 		var user = DATAPOOL.ROOT.userdata;
 		Assert.Equal(new object[] { 1, "g3" }, new object[] { user.deck_index, user.formation[1][1] });
@@ -30,6 +33,7 @@ public class GameServerCallTests
 		Assert.Equal(user.ap.max, user.ap.current);
 		Run(ObservableJRpc.StageStart(1, 200001));
 		Assert.Equal(user.ap.max - 10, DATAPOOL.ROOT.userdata.ap.current);
+		Assert.Equal(user.ap.max - 10, Run(ObservableJRpc.UseCoinRequest(12)).ap.current);
 
 		var g1 = Run(ObservableJRpc.GuardianPersonal("g1", 2));
 		Assert.Equal(2, g1.personalId);

@@ -125,6 +125,7 @@ namespace GameServerStub
 							var row = (JArray)user["formation"][(int)param["deck"]];
 							var uniqueId = (string)param["uniqueId"];
 							Guardian(uniqueId);
+							Need(row[(int)param["column"] - 1]); // a column outside the deck is refused before anything changes
 							// A guardian already in the deck moves to the new column.
 							foreach (var slot in row.Where(s => (string)s == uniqueId).ToList())
 								slot.Replace("");
@@ -154,7 +155,8 @@ namespace GameServerStub
 						// Free coins are spent first.
 						user["coin_free"] = Math.Max(0, free - cost);
 						user["coin_paid"] = paid - Math.Max(0, cost - free);
-						ap["current"] = Math.Max((int)ap["current"], (int)ap["max"]);
+						if (sell["item"].Any(i => (int)i["type"] == 1)) // Shop_sell_item_type.STAMINA_MAX
+							ap["current"] = Math.Max((int)ap["current"], (int)ap["max"]);
 						return Userdata();
 					default:
 						throw new ResultCode("rc_error", "unknown method " + method);
