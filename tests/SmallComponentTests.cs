@@ -91,8 +91,13 @@ public class SmallComponentTests
 		Assert.Equal(Color.clear, view.backgroundColor);
 		// rect 960x480 at y -40 in a 1136x640 canvas: top 120, left 88, bottom 40; native pixels are twice that
 		Assert.Equal(new[] { 240, 176, 80, 176 }, new[] { view.insets.top, view.insets.left, view.insets.bottom, view.insets.right });
+		EngineHost.Pause(true);
+		Assert.False(view.shown);
+		EngineHost.Pause(false);
+		Assert.True(view.shown);
 
 		dialog.transform.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
+		EngineHost.Pause(false); // hidden by the game: the resume leaves it hidden
 		EngineHost.Step();
 		Assert.False(view.shown);
 		Assert.True(dialog == null);

@@ -96,24 +96,31 @@ namespace UnityEngine
                 if (mb.started && mb.isActiveAndEnabled) Send(mb, message);
         }
 
-        internal static object Send(MonoBehaviour mb, string message)
+        internal static object Send(MonoBehaviour mb, string message, params object[] args)
         {
-            var m = Find(mb.GetType(), message);
+            var m = Find(mb.GetType(), message, args.Length);
             if (m == null) return null;
-            try { return m.Invoke(mb, null); }
+            try { return m.Invoke(mb, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException, mb); return null; }
         }
 
-        static MethodInfo Find(Type type, string message)
+        static MethodInfo Find(Type type, string message, int parameters)
         {
             Dictionary<string, MethodInfo> cache;
             if (!messages.TryGetValue(type, out cache)) messages[type] = cache = new Dictionary<string, MethodInfo>();
             MethodInfo m;
-            if (cache.TryGetValue(message, out m)) return m;
+            if (cache.TryGetValue(message + parameters, out m)) return m;
             for (var t = type; m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(x => x.Name == message && x.GetParameters().Length == 0 && !x.IsGenericMethodDefinition);
-            return cache[message] = m;
+                    .FirstOrDefault(x => x.Name == message && x.GetParameters().Length == parameters && !x.IsGenericMethodDefinition);
+            return cache[message + parameters] = m;
+        }
+
+        /// <summary>Pauses or resumes the app as the device does: OnApplicationPause(paused) to every active and enabled behaviour.</summary>
+        public static void Pause(bool paused)
+        {
+            foreach (var mb in behaviours.ToArray())
+                if (mb.isActiveAndEnabled) Send(mb, "OnApplicationPause", paused);
         }
 
         // --- activation ---
