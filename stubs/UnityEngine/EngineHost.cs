@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's player loop: the host steps frames (EngineHost.Step); messages
-// (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy) found by reflection,
-// coroutines, delayed Destroy, Time.
+// (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy; OnApplicationPause through
+// EngineHost.Pause) found by reflection, coroutines, delayed Destroy, Time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
