@@ -30,8 +30,10 @@ public class BattleUiTests
 	{
 		var boss = Boss();
 		boss.GuardianInfo = new EnemyGuardian_Net { guardian_id = 102, element = 1, isQuest = true };
+		boss.BossHps(new[] { 10, 20, 30 }); // replaced in full by the next call
 		boss.BossHps(new[] { 100, 200 });
 		var bars = boss.GetComponentsInChildren<BossHpGaugeController>().OrderBy(g => -g.gaugeIndex).ToArray();
+		Assert.Equal(2, bars.Length);
 		var layer = boss.transform.parent;
 		boss.FillHpbarAnimation();
 		EngineHost.Step(0.7f);
@@ -226,6 +228,10 @@ public class BattleUiTests
 		Assert.Equal("battle_frame_mp5a", Sprite(mp));
 		layer.StatusIconDel(new CDXTimeLine { ability_id = 11 });
 		Assert.Equal("battle_frame_mp5", Sprite(mp));
+		mp.GetComponent<PlayerMpController>().AddMp(1);
+		mp.GetComponent<PlayerMpController>().AddMp(1); // within the first one's animation
+		EngineHost.Step(0.7f);
+		Assert.Equal("battle_frame_mp7", Sprite(mp));
 	}
 
 	[Fact]

@@ -111,6 +111,7 @@ public class GuardianTests
 	{
 		TestHost.Start();
 		ObservableJRpc.GuardianSetformation(1).Subscribe(); // deck 2 in use: the rule reads deck 1
+		SM.PushScreen(2).Subscribe(); // home, below the deck screen
 		SM.PushScreen(24, 0).Subscribe();
 		EngineHost.Step(0.5f);
 		var deck = SM.CurrentScreen.gameObject;
@@ -128,7 +129,8 @@ public class GuardianTests
 		Assert.Null(Dialog<CommonDialog>());
 		Assert.Equal("", UserData.formation[3]);
 
-		// Another guardian: saved on the server, back, the deck screen redraws.
+		// Another guardian, tapped twice: saved on the server once, back once, the deck screen redraws.
+		Click(cells.First(c => c.GuardianInfo.uniqueId == "g4").gameObject);
 		Click(cells.First(c => c.GuardianInfo.uniqueId == "g4").gameObject);
 		Assert.True(TestHost.StepUntil(() => levels() == "10|5|30|1", 2));
 		Assert.Equal("g4", UserData.formation[3]);
@@ -156,8 +158,11 @@ public class GuardianTests
 		};
 		AssertPage(1);
 		var snap = Get<ScrollRectSnap>(go, "Scroll").hIndex;
-		snap.Value = 4;
+		snap.Value = 0;
+		EngineHost.Step();
+		snap.Value = 4; // before page 0's models have loaded: they place nothing
 		EngineHost.Step(0.5f);
+		Assert.Single(go.GetComponentsInChildren<Camera>()); // the helper's; deck 5 is empty
 		AssertPage(4);
 
 		// An AI slot change reaches that slot on every page.

@@ -95,6 +95,12 @@ public class SmallComponentTests
 		Assert.False(view.shown);
 		EngineHost.Pause(false);
 		Assert.True(view.shown);
+		dialog.GetComponentInChildren<WebViewSizeSetting>().SetHide();
+		EngineHost.Pause(true);
+		EngineHost.Pause(false); // hidden by the game: the resume leaves it hidden
+		Assert.False(view.shown || view == null);
+		dialog.GetComponentInChildren<WebViewSizeSetting>().showWebView("<p>");
+		Assert.True(view.shown);
 
 		dialog.transform.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
 		EngineHost.Pause(false); // hidden by the game: the resume leaves it hidden

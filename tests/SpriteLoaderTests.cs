@@ -59,6 +59,29 @@ public class SpriteLoaderTests : System.IDisposable
 	}
 
 	[Fact]
+	public void ARequestDuringALoadWaitsForItAndASheetFreedWhileLoadingKeepsNothing()
+	{
+		TestHost.Start();
+		var gone = User();
+		SpriteLoader.LoadSpriteSheet("NormalItem", gone).Subscribe();
+		Object.DestroyImmediate(gone.gameObject); // its only user goes before the load ends
+		EngineHost.Step(0.1f);
+		Assert.False(SpriteLoader.CachedSpriteInfo.ContainsKey("item_coin"));
+
+		gone = User();
+		SpriteLoader.LoadSpriteSheet("NormalItem", gone).Subscribe();
+		Object.DestroyImmediate(gone.gameObject);
+		SpriteLoader.LoadSpriteSheet("NormalItem", User()).Subscribe(); // loads it again
+		var cached = false;
+		SpriteLoader.LoadSpriteSheet("NormalItem", User()).Subscribe(_ => cached = SpriteLoader.CachedSpriteInfo.ContainsKey("item_coin"));
+		Assert.False(cached);
+		EngineHost.Step(0.1f);
+		Assert.True(cached);
+		Assert.Equal(1, Count("item_coin"));
+		Assert.Equal("NormalItem", SpriteLoader.MaskMat("item_coin").name);
+	}
+
+	[Fact]
 	public void HighUseSheetIsRefusedToOtherUsersThanScreenManager()
 	{
 		TestHost.Start();
@@ -118,5 +141,7 @@ public class SpriteLoaderTests : System.IDisposable
 		panel.Find("CloseButton").GetComponent<Button>().onClick.Invoke();
 		Assert.Equal(0f, panel.GetComponent<CanvasGroup>().alpha);
 		Assert.False(panel.GetComponent<CanvasGroup>().blocksRaycasts);
+		SpriteLoaderView.Instance.isEnable.Value = true; // opened again
+		Assert.Equal(1f, panel.GetComponent<CanvasGroup>().alpha);
 	}
 }

@@ -39,7 +39,7 @@ namespace Codex
     {
       bossHps = hps;
       controllers.Clear();
-      foreach (var item in enemyHpGauge.Children())
+      foreach (var item in enemyHpGauge.Children().ToArray())
         item.Destroy(true);
 
       var reverse = hps.Reverse().ToArray();

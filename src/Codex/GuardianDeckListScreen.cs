@@ -23,6 +23,8 @@ namespace Codex
 
 		PlayerGuardianInfo guardian;
 
+		bool isSending = false;
+
 		[HideInInspector]
 		public GuardianDeckScreen deckScreen = null;
 		#endregion
@@ -37,9 +39,10 @@ namespace Codex
 			guardianList = listObj.GetComponent<GuardianListCommon>();
 			guardianList.IsDeck = true;
 
-			// SelectMany runs one MakeDialog coroutine per click, so quick repeated taps can each
-			// send a formation request.
+			// SelectMany runs one MakeDialog coroutine per click; a tap while a formation request
+			// is in flight is dropped, so one pick sends one request and backs out once.
 			guardianList.OnClickAsObservable()
+				.Where( _ => !isSending )
 				.SelectMany( cell => MakeDialog(cell) )
 				.Subscribe()
 				.AddTo( this );
@@ -74,8 +77,11 @@ namespace Codex
 					}
 				}
 			}
-			// deckIndex is 1-based on this screen; the request takes it as deckIndex-1.
-			yield return ObservableJRpc.GuardianSetformation( deckIndex-1, deckIndex-1, columnIndex, cell.GuardianInfo.uniqueId ).StartAsCoroutine();
+			// deckIndex is 1-based on this screen; the request takes it as deckIndex-1. A refused
+			// request leaves the screen open for another pick.
+			isSending = true;
+			yield return ObservableJRpc.GuardianSetformation( deckIndex-1, deckIndex-1, columnIndex, cell.GuardianInfo.uniqueId ).StartAsCoroutine( null, _ => isSending = false );
+			if( isSending == false ) yield break;
 			SingletonBase<ScreenManager>.Instance.OnBackPressed();
 			// The deck screen refresh is started without waiting, after the back press has already
 			// closed this screen.

@@ -20,19 +20,20 @@ namespace Codex
 
 		public void SetMp(int mp)
 		{
-			// A new overlay is spawned on every call; the value and sprite change only when its
-			// animation completes.
+			// A new overlay is spawned on every call; the value changes at once, so a second call
+			// during the animation builds on it, and each completed animation shows the value then held.
+			int beforeMp = currentMp;
+			currentMp = mp;
 			GameObject res = this.gameObject.Add(addtiveMpRes);
 			PlayerMpAnimation pmp = res.GetComponent<PlayerMpAnimation>();
 			pmp.StartAnimationAsync().Subscribe(x =>
 			{
-				currentMp = mp;
-				this.image.sprite = loadMpSprite(mp);
+				this.image.sprite = loadMpSprite(currentMp);
 			}).AddTo(this.gameObject);
 
 			// When MP does not rise the tween is cancelled with its completion run, so the change
 			// shows at once without the pop.
-			if (currentMp >= mp)
+			if (beforeMp >= mp)
 			{
 				LeanTween.cancel(pmp.gameObject, true);
 			}

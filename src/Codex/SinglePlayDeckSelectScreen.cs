@@ -341,7 +341,9 @@ namespace Codex
             Children3dObject().Where(g => !g.name.StartsWith("GuardianTo2DLight")).Destroy();
 
             // Slots 0-2 take the deck's models and slot 3 takes the helper; each is offset by 140
-            // units per slot so its camera frames only that model.
+            // units per slot so its camera frames only that model. A load that ends after the next
+            // reset (a page change) places nothing, since deckSet is then another array.
+            var deck = deckSet;
             for (int i = 0; i < 4; i++)
             {
                 var index = i;
@@ -350,6 +352,7 @@ namespace Codex
                     // Assumes helper is set; a null helper would throw here.
                     AssetLoader.fromAB<GameObject>(helper.prefab3d).ForEachAsync(prefab =>
                     {
+                        if (deck != deckSet) return;
                         var go = this.Add3DObject(prefab);
                         // Captured index, not i, so the async callback places the model in the
                         // right slot.
@@ -371,6 +374,7 @@ namespace Codex
                     CodexUtil.DLog("deckSet[i] == " + deckSet[index].prefab3d);
                     AssetLoader.fromAB<GameObject>(deckSet[index].prefab3d).ForEachAsync(prefab =>
                     {
+                        if (deck != deckSet) return;
                         var go = this.Add3DObject(prefab);
                         go.transform.position += Vector3.right * (index + 1) * 140;
 

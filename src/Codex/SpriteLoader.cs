@@ -162,17 +162,18 @@ namespace Codex
                 } else
                 {
                     // ロード中の場合はObserverリストに追加する
+                    // Each caller during a load gets its own subject, which the load notifies once
+                    // the sprites are cached.
+                    var subject = new Subject<Unit>();
                     if (!spriteLoadReservedObserverList.ContainsKey(tpsheet))
                     {
-                        // The subject is stored, but callers still get Empty, so a caller during a
-                        // load does not wait for it to finish.
-                        var subject = new Subject<Unit>();
-                        var observableList = new List<Subject<Unit>>() { subject };
+                        var observableList = new List<Subject<Unit>>();
                         spriteLoadReservedObserverList.Add(tpsheet, observableList);
                     }
+                    spriteLoadReservedObserverList[tpsheet].Add(subject);
 
-                    // ロード中なので何もしないObserverを返す
-                    return Observable.Empty<Unit>();
+                    // The caller waits on the subject until the load ends.
+                    return subject;
                 }
             }
             else
@@ -192,11 +193,19 @@ namespace Codex
                 RemoveMaterial(tpsheet);
             }
 
+            // A load whose sheet was freed meanwhile (its users all destroyed, so its user list
+            // removed or replaced by a reload's) registers nothing.
+            var users = spriteUserDic[tpsheet];
+
             //新しくTpsheetを捉えた場合のみ、Textureから取り直す、ノーマル=>attackとかあるので、単純にMaterial名で紐付けると駄目
             return Observable.WhenAll(
-                AssetLoader.loadMaterial(tpsheet).ForEachAsync((m) => { loadedMaterial.Add(tpsheet, m); }),
+                AssetLoader.loadMaterial(tpsheet).ForEachAsync((m) => { if (spriteUserDic.findById(tpsheet) == users) loadedMaterial.Add(tpsheet, m); }),
                 AssetLoader.fromABAll<Sprite>(tpsheet + ".png").ForEachAsync((result) =>
                 {
+                    if (spriteUserDic.findById(tpsheet) != users)
+                    {
+                        return;
+                    }
                     List<SpriteInfo> SpriteInfoList = new List<SpriteInfo>();
 					// Names are kept in load order. RemoveSpriteSheet uses them to find this
 					// sheet's sprites.

@@ -40,8 +40,8 @@ namespace Codex
         public BoolReactiveProperty isEnable = new BoolReactiveProperty(false);
         void Start()
         {
-            // Making the panel visible rebuilds the list. Close only hides it and leaves isEnable
-            // unchanged.
+            // Making the panel visible rebuilds the list. Close hides it and clears isEnable, so
+            // setting it again reopens the panel.
             isEnable.Subscribe(value =>
             {
                 cGroup.alpha = value ? 1 : 0;
@@ -58,6 +58,7 @@ namespace Codex
                  cGroup.alpha = 0;
                  cGroup.interactable = false;
                  cGroup.blocksRaycasts = false;
+                 isEnable.Value = false;
              }).AddTo(gameObject);
 
             OutputLogButton.OnClickAsObservable().Subscribe(_ =>

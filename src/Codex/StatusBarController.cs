@@ -479,7 +479,7 @@ namespace Codex
 				remainingExp = nextRank.total_exp - currentExp;
 				gaugeLength = nextRank.total_exp - prevRank.total_exp;
 				per = (float)remainingExp / (float)gaugeLength;
-				currentExp = prevRank.total_exp + remainingExp;
+				currentExp = nextRank.total_exp;
 
 				//白ゲージを表示
 				rankWhite.color = Color.white;

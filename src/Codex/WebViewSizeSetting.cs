@@ -21,7 +21,8 @@ namespace Codex
 
 		public void showWebView(string webStr)
 		{
-			// A handler is added on every call, so each repeated show adds one more subscriber.
+			// The handler is taken off before it is added, so repeated shows keep one subscriber.
+			View.InsetsForScreenOreitation -= InsetsForScreenOreitation;
 			View.InsetsForScreenOreitation += InsetsForScreenOreitation;
 			viewObj.SetActive(true);
 			View.LoadHTMLString(webStr, null);
@@ -60,7 +61,7 @@ namespace Codex
 
 		public void SetHide()
 		{
-			Destroy(View);
+			HideWebView();
 		}
 
 		protected UniWebViewEdgeInsets InsetsForScreenOreitation(UniWebView webView, UniWebViewOrientation orientation)

@@ -26,14 +26,13 @@ namespace Unity.Linq
 			return child != null ? child.gameObject : null;
 		}
 
-		// A snapshot of the direct children, so they can be destroyed or moved while iterating.
+		// The direct children, read by index as the enumeration goes: destroying or moving one at once
+		// while iterating shifts the children after it.
 		public static IEnumerable<GameObject> Children(this GameObject origin)
 		{
 			var t = origin.transform;
-			var children = new GameObject[t.childCount];
-			for (int i = 0; i < children.Length; i++)
-				children[i] = t.GetChild(i).gameObject;
-			return children;
+			for (int i = 0; i < t.childCount; i++)
+				yield return t.GetChild(i).gameObject;
 		}
 
 		// Every object below origin, depth first, parents before their children.
