@@ -39,8 +39,7 @@ namespace Codex
     {
       bossHps = hps;
       controllers.Clear();
-      foreach (var item in enemyHpGauge.Children().ToArray())
-        item.Destroy(true);
+      enemyHpGauge.Children().Destroy(true);
 
       var reverse = hps.Reverse().ToArray();
       for (int i = 0; i < reverse.Length; i++)

@@ -55,9 +55,6 @@ namespace Codex
 
             closeButton.OnClickAsObservable().Subscribe(_ =>
              {
-                 cGroup.alpha = 0;
-                 cGroup.interactable = false;
-                 cGroup.blocksRaycasts = false;
                  isEnable.Value = false;
              }).AddTo(gameObject);
 
