@@ -7,7 +7,7 @@ using System.Linq;
 using UniRx;
 using Unity.Linq;
 using UnityEngine;
-using UnityEngine.ScreenManagement;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Codex.Api;
 

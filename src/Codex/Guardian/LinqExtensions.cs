@@ -18,7 +18,3 @@ namespace System.Linq
 		}
 	}
 }
-
-namespace UnityEngine.ScreenManagement
-{
-}
