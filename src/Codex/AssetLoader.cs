@@ -74,8 +74,8 @@ namespace Codex
         {
             path = RegeneratePath(path, ".tps");
             var subject = new UniRx.AsyncSubject<T[]>();
-            var result = AssetBundleDownloader.GetDownLoader();
-            result.GetAssetObjectArray<T>(path, (UnityEngine.Object[] results) =>
+            var abDownloader = AssetBundleDownloader.GetDownLoader();
+            abDownloader.GetAssetObjectArray<T>(path, (UnityEngine.Object[] results) =>
             {
                 if (results == null)
                 {
@@ -175,8 +175,7 @@ namespace Codex
         /// </summary>
         static string RegeneratePath(string assetName, string addstr = "")
         {
-            string regAssetName = assetName;
-            return regAssetName;
+            return assetName;
         }
     }
 }

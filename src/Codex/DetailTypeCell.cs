@@ -88,7 +88,7 @@ namespace Codex
 			TypeDetail.text = pBonus.explain;
 
 			// Locked when the reborn count is below the requirement, for example 1 against 2.
-			if( gInfo.RebornCountRP.Value < (int)pBonus.reincarnation)
+			if( gInfo.RebornCountRP.Value < pBonus.reincarnation)
 			{
 				image.sprite = DisableSprite;
 				// buttonEnable also filters clicks in onClickAsObservable, so a locked cell sends
@@ -96,7 +96,7 @@ namespace Codex
 				SelectButton.interactable = buttonEnable = false;
 				SelectButton.image.color = new Color32(76, 76, 76, 255);
 				Unlock.SetActive(true);
-				UnlockLevel.text = pBonus.reincarnation.ToString();;
+				UnlockLevel.text = pBonus.reincarnation.ToString();
 				if (!ApplicationManager.IsJpApp)
 				{
 					Vector2 anchoredPosition = unlockLevelPosition;

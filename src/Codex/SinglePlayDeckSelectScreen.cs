@@ -368,7 +368,7 @@ namespace Codex
                     continue;
                 }
 
-                if (deckSet.Length > index && deckSet[index] != null && deckSet[index] != null)
+                if (deckSet.Length > index && deckSet[index] != null)
                 {
                     //3Dオブジェクトを呼び出した時点で位置調整しとく
                     CodexUtil.DLog("deckSet[i] == " + deckSet[index].prefab3d);

@@ -131,7 +131,7 @@ namespace Codex
 							.AddTo(this.gameObject);
 
 						SingletonBase<ScreenManager>.Instance.UpdateHeaderStatusCointNum();
-					}, gameObject, 15);
+					}, gameObject, (int)CONSTPARAM.Screen.KEY_ID.SHOP);
 				})
 				.AddTo(this.gameObject);
 
@@ -257,8 +257,8 @@ namespace Codex
 				ap_sum_timeleft = (int)(ap.interval * (nowcur - 1) + ap.timeleft);
 			}
 
-			int min = (int)(ap_sum_timeleft / 60);
-			int sec = (int)(ap_sum_timeleft % 60);
+			int min = ap_sum_timeleft / 60;
+			int sec = ap_sum_timeleft % 60;
 
 			// 次回復時間
 			NextStaminaTime.text = TextLocalize.CreateText(CONSTPARAM.Screen_text.ENUM_ID.BATTLE_C, ap_next_timeleftdatetime.ToString("mm:ss"));
@@ -472,9 +472,8 @@ namespace Codex
 			// Each pass animates the remaining exp down to zero on a full bar.
 			for (var i = data.before; i < data.after; i++)
 			{
-				var rankNum = i;
-				prevRank = DATAPOOL.ROOT.Playerrank.findById(rankNum);
-				nextRank = DATAPOOL.ROOT.Playerrank.findById(rankNum + 1);
+				prevRank = DATAPOOL.ROOT.Playerrank.findById(i);
+				nextRank = DATAPOOL.ROOT.Playerrank.findById(i + 1);
 
 				remainingExp = nextRank.total_exp - currentExp;
 				gaugeLength = nextRank.total_exp - prevRank.total_exp;
