@@ -151,10 +151,10 @@ namespace Codex
           {
             LeanTween.move(rect, new Vector2(rect.anchoredPosition.x, rect.anchoredPosition.y + 100), 1f);
           }
-          var value2 = LeanTween.value(gameObject, 1, 0, 0.5f)
+          var fadeTween = LeanTween.value(gameObject, 1, 0, 0.5f)
             .setDelay(0.5f)
             .setEase(LeanTweenType.easeInBack);
-          value2.setOnUpdate((value) =>
+          fadeTween.setOnUpdate((value) =>
           {
             var itempcolor = mText.color;
             itempcolor.a = value;

@@ -11,8 +11,8 @@ namespace Codex
 		// OnStateEnter is called when a transition starts and the state machine starts to evaluate this state
 		override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 		{
-            // Includes children on inactive objects? No. GetComponentsInChildren returns only
-            // active objects by default, so inactive ones keep their state.
+            // GetComponentsInChildren returns only active objects by default, so particles on
+            // inactive children keep their state.
             var particles = animator.gameObject.GetComponentsInChildren<ParticleSystem>();
             foreach (var particle in particles)
             {
